@@ -1,0 +1,31 @@
+namespace Sources.Backend.Manager
+{
+    public sealed class ConsoleManager
+    {
+        /**  singleton pattern  ***/
+       public ConsoleManager()
+        {
+            //singleton pattern
+        }
+
+		/// <summary>
+		/// A static readonly field is created once by the type initializer, so every caller shares
+		/// one instance.
+		/// </summary>
+		static readonly ConsoleManager _instance = new ConsoleManager();
+		public static ConsoleManager Instance
+		{
+			get{ 
+                return _instance;
+			}
+		}
+
+		/// <summary>
+		/// Every log call in the app goes through here, and the body is empty, so nothing is
+		/// written.
+		/// </summary>
+		public void WriteLine(string text)
+		{
+		}
+	}
+}

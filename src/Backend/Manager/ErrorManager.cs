@@ -1,0 +1,61 @@
+using Sources.Backend.Extension;
+using Sources.Backend.Service.Common;
+using Xamarin.Forms;
+
+namespace Sources.Backend.Manager
+{
+    public sealed class ErrorManager
+    {
+        /**  singleton pattern  ***/
+        public ErrorManager()
+        {
+            //singleton pattern
+        }
+
+		static readonly ErrorManager _instance = new ErrorManager();
+		public static ErrorManager Instance
+		{
+			get{ 
+                return _instance;
+			}
+        }
+
+        /// <summary>
+        /// Only three domain and code pairs produce an alert. Any other error is dropped silently.
+        /// </summary>
+        public void PresentError(WSError error)
+		{
+			if(error.Domain == WSError.DomainCode.WSErrorDomainNetwork && error.Code == WSError.ErrorCode.WSErrorNoNetworkError){
+                this.DisplayErrorMessage("Vous n'ête pas connecté à internet");
+            } else if(error.Domain == WSError.DomainCode.WSZenralia && error.Code == WSError.ErrorCode.WSBadXmlFormatError){
+                this.DisplayErrorMessage("Mauvais format XML");
+			} else if(error.Domain == WSError.DomainCode.WSZenralia && error.Code == WSError.ErrorCode.WSObsoleteVersionError) {
+                this.DisplayErrorMessage("Vous devez mettre à jour l'application pour pouvoir continuer à l'utiliser");
+			}
+		}
+        /// <summary>
+        /// The flag keeps only one alert on screen at a time. Messages that arrive while an alert
+        /// is open are discarded, not queued.
+        /// </summary>
+        private bool _isErrorBeingDisplayed;
+		public void DisplayErrorMessage(string message)
+		{
+			// The flag is checked off the main thread but set on it. Two calls made before the
+			// first post runs can both pass this check.
+			if(!this._isErrorBeingDisplayed){
+				Device.BeginInvokeOnMainThread(() =>
+				{
+					this._isErrorBeingDisplayed = true;
+					Application currentApp = Xamarin.Forms.Application.Current;
+                    var task = currentApp.MainPage.DisplayAlert("Alert", message, "OK");
+					task.ContinueWith(alertTask =>
+					{
+						// The flag is cleared once the alert task completes, which re-enables
+						// alerts.
+						_isErrorBeingDisplayed = false;
+					});
+				});
+			}
+		}
+	}
+}
