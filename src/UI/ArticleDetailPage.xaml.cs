@@ -172,7 +172,7 @@ namespace Sources.UI
 				var imageSource = await ModuleArticleDataManager.Instance.ImageSourceFromDiskAsync(media);
 				if (imageSource != null)
 				{                    
-                    html += string.Format("<div class='zendero-slideshow-card'><a href='zendero://display/&mediaId={0}'>", media.MediaId);
+                    html += string.Format("<div class='zendero-slideshow-card'><a href='zendero://display/&mediaId={0}'>", media.Uid);
 
 					string imgTitle = media.Title;
 					if (imgTitle != string.Empty)

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 
 using Sources.Backend;
 using Sources.Backend.Common;
-using Sources.Backend.Config;
 using Sources.Backend.Service;
 using Sources.Backend.Service.Common;
 using Sources.Backend.Data.ModuleArticle;

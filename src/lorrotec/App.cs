@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 
 using Sources.Backend.Extension;
-using Sources.Backend.Service.Zenralia;
 using Sources.Backend.Manager;
 using Sources.Backend.Service.Common;
 using Sources.Backend;

@@ -25,7 +25,7 @@ namespace Sources.Backend.Manager
         /// </summary>
         public void PresentError(WSError error)
 		{
-			if(error.Domain == WSError.DomainCode.WSErrorDomainNetwork && error.Code == WSError.ErrorCode.WSErrorNoNetworkError){
+			if(error.Domain == WSError.DomainCode.WSInternet && error.Code == WSError.ErrorCode.WSInternetAccessError){
                 this.DisplayErrorMessage("Vous n'ête pas connecté à internet");
             } else if(error.Domain == WSError.DomainCode.WSZenralia && error.Code == WSError.ErrorCode.WSBadXmlFormatError){
                 this.DisplayErrorMessage("Mauvais format XML");

@@ -11,7 +11,7 @@ using Sources.Backend.Extension;
 using Sources.Backend.Data.ModuleArticle;
 using Sources.Backend.Download;
 using Sources.Backend.Service.Common;
-using Sources.Backend.Service.Common.ServiceNotification;
+using static Sources.Backend.Service.Common.ServiceNotification;
 using Sources.Backend.Service.JobsManagement;
 using Sources.Backend.Service.Jobs;
 using Sources.Backend.Service.Requests;

@@ -12,12 +12,10 @@ using Xamarin.Forms;
 using PCLStorage;
 
 using Sources.Backend.Common;
-using Sources.Backend.Service.Builder;
 using Sources.Backend.Service.Common;
 using Sources.Backend.Service.Requests;
-using Sources.Backend.Service.Common.ServiceNotification;
+using static Sources.Backend.Service.Common.ServiceNotification;
 using Sources.Backend.Service.Jobs; 
-using Sources.Backend.Cache;
 
 namespace Sources.Backend.Manager
 {

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Sources.Backend;
 using Sources.Backend.Common;
 using Sources.Backend.Manager;
-using Sources.Backend.Config;
 using Sources.Backend.Model;
 using Sources.Backend.Data;
 using Sources.Backend.Data.ModuleArticle;

@@ -129,7 +129,7 @@ namespace Sources.Backend.Service.Common
 		/// </summary>
 		public void StartGet()
 		{
-			
+			StartRequest ();
 		}
 
 		/// <summary>
