@@ -128,6 +128,14 @@ namespace Sources.Backend.Service.Common
 			_protocol = WSUtils.WSSecuredProtocol;
 			_path = string.Empty;
 			_subpath = string.Empty;
+
+			// The WS_GATEWAY setting (such as 127.0.0.1:5080) points the requests at another host,
+			// over plain http.
+			string gateway = Environment.GetEnvironmentVariable("WS_GATEWAY");
+			if (!string.IsNullOrEmpty(gateway)) {
+				_host = gateway;
+				SetSecuredProtocol(false);
+			}
 		}
 
 		/// <summary>
