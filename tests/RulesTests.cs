@@ -120,6 +120,12 @@ public class ReplyCodeTests
 
 public class ManagerRulesTests
 {
+    // The managers log through the console hook, which Xamarin.Forms looks up on its platform.
+    static ManagerRulesTests()
+    {
+        PhonePlatform.Phone.Init();
+    }
+
     [Fact]
     public void ColorByKeyFallsBackToWhite()
     {

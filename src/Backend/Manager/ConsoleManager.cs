@@ -1,3 +1,6 @@
+using lorrotec;
+using Xamarin.Forms;
+
 namespace Sources.Backend.Manager
 {
     public sealed class ConsoleManager
@@ -21,11 +24,12 @@ namespace Sources.Backend.Manager
 		}
 
 		/// <summary>
-		/// Every log call in the app goes through here, and the body is empty, so nothing is
-		/// written.
+		/// Every log call in the app goes through here, and is handed to the console hook that the
+		/// platform's start registered.
 		/// </summary>
 		public void WriteLine(string text)
 		{
+			DependencyService.Get<IConsoleHelper>()?.WriteLine(text);
 		}
 	}
 }
