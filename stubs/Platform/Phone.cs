@@ -62,18 +62,18 @@ namespace PhonePlatform
 
             while (!_quit)
             {
-                if (_main.TryTake(out Action action, 100))
+                try
                 {
-                    try
+                    if (_main.TryTake(out Action action, 100))
                     {
                         action();
                     }
-                    catch (Exception ex)
-                    {
-                        Console.Error.WriteLine("UNHANDLED " + ex);
-                    }
+                    ShowScreen(false);
                 }
-                ShowScreen(false);
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("UNHANDLED " + ex);
+                }
             }
         }
 
@@ -173,7 +173,7 @@ namespace PhonePlatform
                     Console.WriteLine(screen);
                 }
             }
-            catch (InvalidOperationException)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is ArgumentOutOfRangeException)
             {
                 // The app changed a list from another thread meanwhile: shown at the next turn.
             }
