@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Sources.Backend.Manager;
@@ -55,6 +56,11 @@ public class JobQueueTests
         queue.AddJobToQueue(a);
         queue.AddJobToQueue(new RecordingJob(log, "b"));
 
+        // Resumed while a still runs, the queue waits for a.
+        queue.Pause();
+        queue.Resume();
+        Assert.Equal(new[] { "a" }, log);
+
         queue.Pause();
         a.JobTerminated();
         Assert.Equal(new[] { "a" }, log);
@@ -64,7 +70,7 @@ public class JobQueueTests
     }
 
     [Fact]
-    public void RemoveAllJobsCancelsTheRunningJobAndEmptiesTheQueue()
+    public void RemoveAllJobsOrDisposeCancelsTheRunningJobAndEmptiesTheQueue()
     {
         var log = new List<string>();
         var queue = new JobQueue();
@@ -78,8 +84,14 @@ public class JobQueueTests
         Assert.False(queue.IsJobInQueue(a));
         Assert.False(queue.IsJobInQueue(b));
 
-        queue.AddJobToQueue(new RecordingJob(log, "c"));
+        var c = new RecordingJob(log, "c");
+        queue.AddJobToQueue(c);
         Assert.Equal(new[] { "a", "c" }, log);
+
+        // A cancelled job that ends after its queue is disposed no longer reaches it.
+        ((IDisposable)queue).Dispose();
+        Assert.False(c.IsStarted);
+        c.JobTerminated();
     }
 }
 

@@ -127,8 +127,11 @@ namespace Sources.Backend.Service.JobsManagement
 		{
 			if (this._isPaused) {
 				this._isPaused = false;
-				// Processing only restarts if the queue was actually paused.
-				this.ProcessNextJobInQueue ();
+				// Processing only restarts if the queue was actually paused, and only once the
+				// current job has finished, so that jobs still run one at a time.
+				if (this._currentJob == null || !this._currentJob.IsStarted) {
+					this.ProcessNextJobInQueue ();
+				}
 			}
 		}
 
@@ -175,9 +178,11 @@ namespace Sources.Backend.Service.JobsManagement
 		private void CancelJob(Job job)
 		{
 			// Only a started job is cancelled and cleared as current. Jobs that have not started
-			// are simply dropped by the caller.
+			// are simply dropped by the caller. A cancelled job may still finish later: it no
+			// longer reports to this queue.
 			if (job.IsStarted) {
 				job.Cancel ();
+				job.Delegate = null;
 				this.CurrentJob = null;
 			}
 		}
