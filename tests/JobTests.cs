@@ -84,14 +84,15 @@ public class JobTests
     public void TappingAnArticleShowsItsContentWithTheModulesStyle()
     {
         using var service = WebService.Start();
-        using var app = new PhoneApp(service.Gateway);
+        // The media folder that the app posts to the service lies under a folder with an accent.
+        using var app = new PhoneApp(service.Gateway, Path.Combine(Built.NewFolder(), "Données"));
         Continue(app);
         app.Command("2");
 
         string page = app.Screen("<body>");
         Assert.Contains("<style>body { font-family: sans-serif; color: #222222; }", page);
         Assert.Contains("<p>Le club l'emporte trois buts à un devant son public.</p>", page);
-        Assert.Contains("/lorrotec/targets/ZENRALIA_VOT/moduleArticle/downloaded_media/102/a102.png", page);
+        Assert.Contains("\"file://" + app.Local + "/targets/ZENRALIA_VOT/moduleArticle/downloaded_media/102/a102.png\"", page);
     }
 
     [Fact]

@@ -132,10 +132,28 @@ public class ReplyCodeTests
 
 public class ManagerRulesTests
 {
-    // The managers log through the console hook, which Xamarin.Forms looks up on its platform.
+    // The managers and requests log through the console hook, which Xamarin.Forms looks up on its
+    // platform.
     static ManagerRulesTests()
     {
         PhonePlatform.Phone.Init();
+    }
+
+    class FinishedRequest : IEDRequestDelegate
+    {
+        public readonly System.Threading.ManualResetEventSlim Finished = new System.Threading.ManualResetEventSlim();
+
+        public void EDRequest_finished(EDRequest request) => Finished.Set();
+    }
+
+    [Fact]
+    public void AGetRequestThatFindsNoServerReachesItsDelegateWithTheInternetError()
+    {
+        var finished = new FinishedRequest();
+        var request = new EDRequest { BaseUrl = "http://127.0.0.1:" + Built.FreePort() + "/", Url = "config/", Delegate = finished };
+        request.Start();
+        Assert.True(finished.Finished.Wait(30000));
+        Assert.Equal(WSError.ErrorCode.WSInternetAccessError, request.Error.Code);
     }
 
     [Fact]

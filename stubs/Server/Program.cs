@@ -57,8 +57,8 @@ void Answer(HttpListenerContext context)
     Dictionary<string, string> form = Form(new StreamReader(request.InputStream).ReadToEnd());
     string method = form.GetValueOrDefault("method");
     string arg1 = form.GetValueOrDefault("arg1");
-    string target = WebUtility.HtmlDecode(request.QueryString["target"]);
-    string version = WebUtility.HtmlDecode(request.QueryString["version"]);
+    string target = request.QueryString["target"];
+    string version = request.QueryString["version"];
 
     string code = "WS_OK";
     string dataFile = null;
@@ -107,12 +107,12 @@ void Answer(HttpListenerContext context)
     context.Response.OutputStream.Write(body, 0, body.Length);
 }
 
-// The app writes its form as key=value pairs joined by &, each value HTML-encoded.
+// The app writes its form as key=value pairs joined by &, each value URL-encoded.
 static Dictionary<string, string> Form(string body)
 {
     return body.Split('&', StringSplitOptions.RemoveEmptyEntries)
         .Select(pair => pair.Split('=', 2))
-        .ToDictionary(pair => pair[0], pair => pair.Length > 1 ? WebUtility.HtmlDecode(pair[1]) : string.Empty);
+        .ToDictionary(pair => pair[0], pair => pair.Length > 1 ? WebUtility.UrlDecode(pair[1]) : string.Empty);
 }
 
 string[] List(string file)

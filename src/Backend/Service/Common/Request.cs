@@ -177,8 +177,11 @@ namespace Sources.Backend.Service.Common
             var xbody = String.Empty;
 
             // This string is only used for the log line below. The body actually sent is built
-            // separately.
-            xbody = AppendQueryToURL(xbody, PostInfo);
+            // separately. A GET has no PostInfo, and logs an empty body.
+            if (PostInfo != null)
+            {
+                xbody = AppendQueryToURL(xbody, PostInfo);
+            }
 
             ConsoleManager.Instance.WriteLine("----- StartRequest::_url \n   GET "+_url+"\n   POST "+xbody);
 
@@ -272,12 +275,12 @@ namespace Sources.Backend.Service.Common
         private String ParamStringFromDic (Dictionary<String, String> iDict)
 		{
             // The loop builds "k1=v1&k2=v2": each pair is prefixed with "&", and the leading "&"
-            // is dropped at the end. Values are HTML-encoded, while keys are written unchanged.
+            // is dropped at the end. Values are URL-encoded, while keys are written unchanged.
             StringBuilder sb = new StringBuilder ();
             foreach(String key in iDict.Keys)
             {
                 String value = iDict[key];
-                String encodedValue = WebUtility.HtmlEncode(value);
+                String encodedValue = WebUtility.UrlEncode(value);
                 sb.AppendFormat("&{0}={1}", key, encodedValue);
             }
 
