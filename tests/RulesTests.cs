@@ -113,6 +113,8 @@ public class ReplyCodeTests
     [Theory]
     [InlineData("WS_UNKNOWN_ERROR", WSError.ErrorCode.WSUnknownServerError)]
     [InlineData("WS_TARGET_UID_UNKNOWN_ERROR", WSError.ErrorCode.WSInvalidTargetError)]
+    [InlineData("WS_USER_NOT_FOUND", WSError.ErrorCode.WSAuthentificationError)]
+    [InlineData("WS_DATA_EMAIL_NOT_VALID", WSError.ErrorCode.WSDataEmailNotValid)]
     public void ServerErrorCodesGiveTheirErrorInTheServerDomain(string code, WSError.ErrorCode expected)
     {
         var request = Parse(code, true);

@@ -257,10 +257,19 @@ namespace Sources.Backend.Service.Common
 				return;
 			}
 
-			// Any code not matched below sets no error. This includes the authentication and email
-			// codes.
+			// Any code not matched below sets no error.
 			if (WSUtils.WSValueUnknownError == codeWS) {
 				this.Error = WSError.WebServicesErrorWithCode (WSError.ErrorCode.WSUnknownServerError, "erreur à localiser");
+				return;
+			}
+
+			if (WSUtils.WSValueAuthenticationError == codeWS) {
+				this.Error = WSError.WebServicesErrorWithCode (WSError.ErrorCode.WSAuthentificationError, "utilisateur inconnu, à localiser");
+				return;
+			}
+
+			if (WSUtils.WSValueEmailNotValid == codeWS) {
+				this.Error = WSError.WebServicesErrorWithCode (WSError.ErrorCode.WSDataEmailNotValid, "email non valide, à localiser");
 				return;
 			}
 
