@@ -107,13 +107,15 @@ namespace lorrotec
 
         private void ShowMainPage() {
             if (this._mainMasterDetailPage == null) {
-                _mainMasterDetailPage = new MainNavigationPage();
+                MainNavigationPage mainPage = _mainMasterDetailPage = new MainNavigationPage();
                 // The continuation runs whether InitializationAsync succeeded or faulted, so the
-                // page is shown in either case.
-                _mainMasterDetailPage.InitializationAsync().ContinueWith(initTask => 
+                // page is shown in either case, unless an updated configuration dropped it meanwhile.
+                mainPage.InitializationAsync().ContinueWith(initTask => 
                     {
                     ConsoleManager.Instance.WriteLine("MainNavigationPage INITIALIZATON COMPLETE");
-                    SetMainPageInUIThread(_mainMasterDetailPage);
+                    if (_mainMasterDetailPage == mainPage) {
+                        SetMainPageInUIThread(mainPage);
+                    }
                     });
             } else if(_mainMasterDetailPage.IsReady) {
                 SetMainPageInUIThread( this._mainMasterDetailPage);
@@ -207,7 +209,9 @@ namespace lorrotec
                     configManager.DataInitializationAsync().Forget();
                 } else if (isConfigReady) {
                     ConsoleManager.Instance.WriteLine("--- App::SplashScreenDelegate_continue => ShowMainPage");
-                    ShowMainPage ();
+                    // On the main thread, as from ConfigManager_localConfigLoaded, so that only
+                    // one main page is built.
+                    Device.BeginInvokeOnMainThread(ShowMainPage);
                 } else {
                     // do nothing, we wait for conf to be downloaded
                 }
