@@ -9,7 +9,7 @@ namespace Sources.UI
     {
         public ProgressView()
         {
-            this.BackgroundColor = Xamarin.Forms.Color.FromHex("CCCCCCFF");
+            this.BackgroundColor = Xamarin.Forms.Color.FromHex("FFCCCCCC");
             // The same default color is used on every platform.
             var progress = new Xamarin.Forms.ActivityIndicator() { Color = Xamarin.Forms.Device.OnPlatform(Color.Default, Color.Default, Color.Default), IsRunning = true, VerticalOptions = Xamarin.Forms.LayoutOptions.CenterAndExpand };
 

@@ -81,11 +81,15 @@ namespace Sources.UI
             {
             
                 _pageWidth = (int)width;
+                string message = _messageLabel.Text;
                 // Clearing first stops a second set of views from stacking on the old ones, since
                 // InitLayout adds every child again.
                 _relativeLayout.Children.Clear();
 
                 InitLayout();
+                // The new overlay and message label take over the state of the old ones.
+                _progressView.IsVisible = _lock;
+                SetMessage(message);
                 // The logo has to be added again because the rebuild made a new, empty image
                 // layout.
                 RefreshLogo();
@@ -115,14 +119,15 @@ namespace Sources.UI
                 }
             );
 
-            // On WinPhone imagebackground stays null and is still passed in here.
-            _relativeLayout.Children.Add (
-                imagebackground,
-                Constraint.Constant(0f),
-                Constraint.Constant(0f),
-                Constraint.RelativeToParent(parent => parent.Width),
-                Constraint.RelativeToParent(parent => parent.Height)
-            );
+            // On WinPhone imagebackground stays null, and no background is added.
+            if (imagebackground != null)
+                _relativeLayout.Children.Add (
+                    imagebackground,
+                    Constraint.Constant(0f),
+                    Constraint.Constant(0f),
+                    Constraint.RelativeToParent(parent => parent.Width),
+                    Constraint.RelativeToParent(parent => parent.Height)
+                );
 
             // init stacl layout
             _imageLayout = new StackLayout();
