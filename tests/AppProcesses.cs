@@ -141,13 +141,14 @@ class WebService : Running
     }
 
     /// <summary>
-    /// Adds a front-page article to the served articles, with a new timestamp, as a server does.
+    /// Adds a front-page article, in no category, to the served articles, with a new timestamp, as
+    /// a server does.
     /// </summary>
     public void AddArticle(string title)
     {
         Edit("articles.xml", text => text.Replace("timestamp=\"", "timestamp=\"1")
             .Replace("</articles>", "<article><publication_id>199</publication_id><title>" + title + "</title><content>&lt;p&gt;" + title
-                + "&lt;/p&gt;</content><resume>Ajouté</resume><isAccueil>true</isAccueil><categories><category>CAT_REGION</category></categories></article></articles>"));
+                + "&lt;/p&gt;</content><resume>Ajouté</resume><isAccueil>true</isAccueil></article></articles>"));
     }
 }
 

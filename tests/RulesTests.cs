@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using Sources.Backend;
 using Sources.Backend.Manager;
 using Sources.Backend.Service.Common;
 using Sources.Backend.Service.JobsManagement;
@@ -163,6 +164,8 @@ public class ManagerRulesTests
     {
         Assert.Equal(Color.White, ModuleConfigManager.Instance.ColorByKey(null));
         Assert.Equal(Color.White, ModuleConfigManager.Instance.ColorByKey("NO_SUCH_COLOR"));
+        // The article module here has loaded no configuration, so it has no colors.
+        Assert.Equal(Color.White, ModuleArticleDataManager.Instance.ColorByKey(ConfigConst.KArticleTitleColor));
     }
 
     [Fact]

@@ -137,13 +137,15 @@ namespace Sources.Backend.Manager
 			IsModuleArticleConfigLoaded = false;
 			// Deleting both local files makes the next launch behave as a first load from the
 			// server.
-			IFile LocalConfigFile = await ModuleArticleDirectory.GetFileAsync(LocalFilesConfig.KModuleArticleInitializationXmlFile);
+			IFile LocalConfigFile = await ModuleArticleDirectory.CheckExistsAsync(LocalFilesConfig.KModuleArticleInitializationXmlFile) != ExistenceCheckResult.FileExists ? null
+				: await ModuleArticleDirectory.GetFileAsync(LocalFilesConfig.KModuleArticleInitializationXmlFile);
 			if (LocalConfigFile != null)
 			{
 				await LocalConfigFile.DeleteAsync();
 			}
 
-			IFile LocalDataFile = await ModuleArticleDirectory.GetFileAsync(LocalFilesConfig.KModuleArticleDataXmlFile);
+			IFile LocalDataFile = await ModuleArticleDirectory.CheckExistsAsync(LocalFilesConfig.KModuleArticleDataXmlFile) != ExistenceCheckResult.FileExists ? null
+				: await ModuleArticleDirectory.GetFileAsync(LocalFilesConfig.KModuleArticleDataXmlFile);
 			if (LocalDataFile != null)
 			{
 				await LocalDataFile.DeleteAsync();
@@ -224,7 +226,8 @@ namespace Sources.Backend.Manager
 		public Color ColorByKey(string key)
 		{
 			Color color = Color.White;
-			if (!this.ColorMap.TryGetValue(key, out color))
+			// A module configuration without a colors node leaves no map: every key gives white.
+			if (this.ColorMap == null || !this.ColorMap.TryGetValue(key, out color))
 			{
 				color = Color.White;
 			}
@@ -679,8 +682,8 @@ namespace Sources.Backend.Manager
 
 					// An article listed under several categories is added to each category's list,
 					// so the same Article instance can appear in more than one list; an article
-					// without a categories element has Categories left unset here.
-					foreach(string category in nodeArticle.Categories)
+					// without a categories element has Categories left unset, and is in none.
+					foreach(string category in nodeArticle.Categories ?? new List<string>())
 					{ // Build the ArticleRubriqueMap
 						bool found = this.ArticleRubriqueMap.TryGetValue(category, out articles);
 						if (!found)
