@@ -40,12 +40,12 @@ namespace Sources.Backend.Manager
         private bool _isErrorBeingDisplayed;
 		public void DisplayErrorMessage(string message)
 		{
-			// The flag is checked off the main thread but set on it. Two calls made before the
-			// first post runs can both pass this check.
+			// The flag is set as soon as it is checked, before the alert is posted to the main
+			// thread, so a second call made meanwhile finds it set.
 			if(!this._isErrorBeingDisplayed){
+				this._isErrorBeingDisplayed = true;
 				Device.BeginInvokeOnMainThread(() =>
 				{
-					this._isErrorBeingDisplayed = true;
 					Application currentApp = Xamarin.Forms.Application.Current;
                     var task = currentApp.MainPage.DisplayAlert("Alert", message, "OK");
 					task.ContinueWith(alertTask =>
