@@ -7,6 +7,7 @@
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Web;
 using System.Xml.Linq;
 
 int port = args.Length > 0 ? int.Parse(args[0]) : 5080;
@@ -54,9 +55,10 @@ void Answer(HttpListenerContext context)
         return;
     }
 
-    Dictionary<string, string> form = Form(new StreamReader(request.InputStream).ReadToEnd());
-    string method = form.GetValueOrDefault("method");
-    string arg1 = form.GetValueOrDefault("arg1");
+    // The app posts a URL-encoded form, decoded as the query is.
+    var form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream).ReadToEnd());
+    string method = form["method"];
+    string arg1 = form["arg1"];
     string target = request.QueryString["target"];
     string version = request.QueryString["version"];
 
@@ -84,7 +86,7 @@ void Answer(HttpListenerContext context)
     }
     else if (path == "restmessagebroker/pns" && method == "registerDevice")
     {
-        devices[arg1] = string.Format("token {0}, model {1}, platform {2}, version {3}", arg1, form.GetValueOrDefault("arg2"), form.GetValueOrDefault("arg3"), form.GetValueOrDefault("arg4"));
+        devices[arg1] = string.Format("token {0}, model {1}, platform {2}, version {3}", arg1, form["arg2"], form["arg3"], form["arg4"]);
         Console.WriteLine("device registered: " + devices[arg1]);
     }
     else
@@ -105,14 +107,6 @@ void Answer(HttpListenerContext context)
     byte[] body = Encoding.UTF8.GetBytes(new XDocument(reply).ToString());
     context.Response.ContentType = "text/xml; charset=utf-8";
     context.Response.OutputStream.Write(body, 0, body.Length);
-}
-
-// The app writes its form as key=value pairs joined by &, each value URL-encoded.
-static Dictionary<string, string> Form(string body)
-{
-    return body.Split('&', StringSplitOptions.RemoveEmptyEntries)
-        .Select(pair => pair.Split('=', 2))
-        .ToDictionary(pair => pair[0], pair => pair.Length > 1 ? WebUtility.UrlDecode(pair[1]) : string.Empty);
 }
 
 string[] List(string file)
