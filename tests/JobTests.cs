@@ -62,7 +62,7 @@ public class JobTests
         Assert.Equal(FrontPage, Rows(list).Select(row => row.Split(" | ")[1]));
 
         app.Command("menu");
-        string menu = app.Screen("A la une");
+        string menu = app.Screen(" Mon titre\n");
         Assert.Equal(new[] { "A la une", "Région", "Sport", "Culture" }, Rows(menu).Select(row => row.Split(" | ")[1]));
     }
 
@@ -182,7 +182,7 @@ public class JobTests
         Assert.Contains(Hint, app.Screen("Une mise à jour a été effectuée"));
         Continue(app);
         app.Command("menu");
-        Assert.Contains("Météo", app.Screen("A la une"));
+        Assert.Contains("Météo", app.Screen(" Mon titre\n"));
         Assert.Contains("2026-12-02", File.ReadAllText(Path.Combine(app.Local, "targets", "ZENRALIA_VOT", "initialization.xml")));
     }
 
