@@ -77,10 +77,10 @@ namespace Sources.UI
             // main thread because the view may only be touched there.
             webView.Source.PropertyChanged += (sender, e) =>
             {
-                Device.BeginInvokeOnMainThread(new Action(() =>
+                Device.BeginInvokeOnMainThread(() =>
                 {
                     webView.Source = new HtmlWebViewSource { BindingContext = BindingContext, Html = _htmlContent };
-                }));
+                });
             };
         }
 

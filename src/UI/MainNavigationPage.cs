@@ -94,7 +94,7 @@ namespace Sources.UI
             _menuPage = new MenuPage();
             _menuPage.Delegate = this;
             Master = _menuPage;
-            Master.Icon = (FileImageSource)((FileImageSource)"burger3.png");
+            Master.Icon = "burger3.png";
 
             // Au départ, on n'affiche que la page d'init
             var dataInitPage = new DataInitializationPage();

@@ -195,7 +195,7 @@ namespace Sources.Backend.Manager
 		/// </summary>
 		private async Task<LocalSettings> ReadLocalSettingAsync()
 		{
-			var result = null as LocalSettings;
+			LocalSettings result = null;
 			var dir = FileSystem.Current.LocalStorage;
 
 			var hasFile = await dir.CheckExistsAsync(LocalFilesConfig.KSettingFilePath);

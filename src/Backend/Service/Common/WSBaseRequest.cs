@@ -234,7 +234,7 @@ namespace Sources.Backend.Service.Common
 		{
 			// The reply root must contain a code element. The desc element is optional and
 			// defaults to empty.
-			XElement xelem = (XElement)xdoc.Root.Element (WSUtils.WSKeyErrorCode);
+			XElement xelem = xdoc.Root.Element (WSUtils.WSKeyErrorCode);
 			string code = xelem.Value;
 			xelem = xdoc.Root.Element (WSUtils.WSKeyErrorDesc);
 			string desc = string.Empty;
