@@ -121,8 +121,7 @@ namespace Sources.UI
 			var titleColor = Tool.FormatHtml(CustomTitleColor);
 			var titleCss = string.Format(KTitleCSS, titleColor);
 
-			var html = string.Format("<style>{0}{1}{2}</style>", bodyCss, _cssFile, titleCss);
-            return html;
+			return string.Format("<style>{0}{1}{2}</style>", bodyCss, _cssFile, titleCss);
         }
 
 		/// <summary>
@@ -219,8 +218,7 @@ namespace Sources.UI
 		{
 			string html = "<!DOCTYPE HTML><html><head><meta charset='utf-8'/>";
 
-			string cssCode = BuildCSS();
-			html += cssCode;
+			html += BuildCSS();
 
 			html += "</head>";
 			html += "<body>";
@@ -247,8 +245,7 @@ namespace Sources.UI
 				if (imageSource != null)
 				{
 					string filePath = medias.MediaFullFilename(firstMedia);
-					var imageHtmlCode = ImageHtmlCode(firstMedia, filePath);
-					html += imageHtmlCode;
+					html += ImageHtmlCode(firstMedia, filePath);
 				}
 				else if (noDownload == false)
 				{
@@ -262,8 +259,7 @@ namespace Sources.UI
 			// With a single media the only image is the header one, so no slideshow is built.
 			if (Article.Medias != null && Article.Medias.Count > 1)
 			{
-				string imageHtmlCode = await AdditionalImageAsync(Article.Medias, noDownload);
-				html += imageHtmlCode;
+				html += await AdditionalImageAsync(Article.Medias, noDownload);
 			}
 			html += "</div></body></html>";
 

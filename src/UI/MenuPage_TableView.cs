@@ -13,8 +13,7 @@ namespace Sources.UI
 
         public MenuPage_TableView()
         {
-			Label header;
-			header = new Label ()
+			Label header = new Label ()
 			{
 				Text = "Menu Principal",
 				FontSize = 30,
@@ -64,14 +63,12 @@ namespace Sources.UI
 
         ImageCell GetMenuCell(string text, Color color)
         {
-            var icu = new ImageCell
+            return new ImageCell
             {
                 ImageSource=ImageSource.FromFile("picto_rubrique.png"),
                 Text = text,
                 TextColor = color,
             };
-
-            return icu;
         }
 
     }

@@ -99,9 +99,8 @@ namespace lorrotec
         /// swap is posted to the main thread.
         /// </summary>
         private void SetMainPageInUIThread(Page mainPage) {
-            App self = this;
             Device.BeginInvokeOnMainThread(() => {
-                self.MainPage = mainPage;
+                this.MainPage = mainPage;
             });
         }
 

@@ -318,8 +318,7 @@ namespace Sources.Backend.Manager
 		{
 			// Example: publication "42" with file "a.jpg" gives "<media dir>/42/a.jpg", matching
 			// the per-publication sub-folder layout.
-			string fileName = string.Format("{0}/{1}/{2}", ModuleArticleMediaDirectoryString, media.PublicationId, media.Filename);
-			return fileName;
+			return string.Format("{0}/{1}/{2}", ModuleArticleMediaDirectoryString, media.PublicationId, media.Filename);
 		}
 		#endregion
 		public string ReadableDate(String dateStr)
@@ -524,7 +523,7 @@ namespace Sources.Backend.Manager
 		#region parsing
 		private Media MediaFromXml(XElement elt)
 		{
-			Media nodeMedia = new Media
+			return new Media
 			{
 				Uid = Tool.elementValue(elt, this.KNodeId),
 				Filename = Tool.elementValue(elt, this.KNodeFilename),
@@ -533,7 +532,6 @@ namespace Sources.Backend.Manager
 				Legend = Tool.elementValue(elt, this.KNodeLegend),
 				Credit = Tool.elementValue(elt, this.KNodeCredit)
 			};
-			return nodeMedia;
 		}
 
 		private Article ArticleFromXml(XElement elt)
@@ -640,8 +638,7 @@ namespace Sources.Backend.Manager
 			
 		private async Task<string> LocaleArticleModuleXMLFileAsync(string filename)
 		{
-			string dataxml = await this.LocalFileAsStringInArticleModuleDirectoryAsync(filename);
-			return dataxml;
+			return await this.LocalFileAsStringInArticleModuleDirectoryAsync(filename);
 		}
 
 		private async Task SaveArticleModuleXMLFileAsync(string dataxml, String filename)

@@ -243,8 +243,7 @@ namespace Sources.Backend.Manager
 		}
 		private async Task<string> LocalConfigurationXMLFileAsync ()
 		{
-			string result = await LocalFileAsStringInTargetDirectoryAsync (LocalFilesConfig.KInitializationXmlFile);
-			return result;
+			return await LocalFileAsStringInTargetDirectoryAsync (LocalFilesConfig.KInitializationXmlFile);
 		}
 
 

@@ -42,12 +42,7 @@ namespace Sources.Backend.Manager
                 // get xml module
                 XDocument document = XDocument.Parse(dataxml);
 
-                // 1. get timestamp
-                var timestampTmp = Tool.elementValue(document.Root, KNodeTimestamp);
-
-                // Assigned only after the parse and the lookup both succeed, so a failure leaves
-                // it null.
-                timestamp = timestampTmp;
+                timestamp = Tool.elementValue(document.Root, KNodeTimestamp);
 
             }
             catch(XmlException ex)

@@ -26,8 +26,7 @@ namespace Sources.UI.MainMenu
         {
             _menuItemList = new ObservableCollectionFast<object>();
 
-            Label header;
-            header = new Label()
+            Label header = new Label()
             {
                 Text = "Menu Principal",
                 FontSize = 30,

@@ -259,9 +259,8 @@ namespace Sources.Backend.Service.Common
 				// that case the delegate is called on the calling thread.
 				ConsoleManager.Instance.WriteLine ("----- StartRequest::EXCEPTION " + ex);
 
-				WSError e = WSError.ErrorWithDomain (WSError.DomainCode.WSInternet, WSError.ErrorCode.WSInternetAccessError, 
+				Error = WSError.ErrorWithDomain (WSError.DomainCode.WSInternet, WSError.ErrorCode.WSInternetAccessError, 
 					"erreur internet à localiser");
-				Error = e;
 
 				this.Delegate.EDRequest_finished(this);
 			}
@@ -295,15 +294,11 @@ namespace Sources.Backend.Service.Common
 		/// <param name="iQuery">I query.</param>
         private String AppendQueryToURL (String iUrl, Dictionary<String, String> iQuery)
         {
-			String st = ParamStringFromDic (iQuery);
-
 			StringBuilder sb = new StringBuilder ();
             // A "?" is always inserted between the url and the parameters.
-            sb.AppendFormat("{0}?{1}", iUrl, st);
+            sb.AppendFormat("{0}?{1}", iUrl, ParamStringFromDic (iQuery));
 
-            var result = sb.ToString();
-
-            return result;
+            return sb.ToString();
         }
 	}
 }

@@ -221,9 +221,7 @@ namespace Sources.Backend.Service.Common
 		{
 			ConsoleManager.Instance.WriteLine ("----- WSBaseRequest::ParseResponse: code: "+result.Code);
 
-			string code = result.Code;
-			string desc = result.Desc;
-			this.ParseError (code,desc);
+			this.ParseError (result.Code, result.Desc);
 		}
 
 		/// <summary>

@@ -27,8 +27,7 @@ namespace Sources.Backend.Service.Jobs
 
 			// The request must be assigned before base.Start, because that call wires up the
 			// delegate and starts the request.
-			WSGetArticle request = new WSGetArticle ();
-			Request = request;
+			Request = new WSGetArticle ();
 			base.Start ();
 
 			ConsoleManager.Instance.WriteLine ("<<<< Leaving WSGetArticleJob::Start");

@@ -31,10 +31,6 @@ namespace Sources.Backend.Service.Jobs
 
 		public override void JobTerminated()
 		{
-            // Request still holds the registration request created in Start.
-            var request = (Request as WSRegisterDeviceForPN);
-			var errorCode = request.Error;
-
 			base.JobTerminated();
 		}
 	}
