@@ -24,7 +24,7 @@ namespace Sources.Backend
         public static readonly string KMenuItemBGColor = "MENU_ITEM_BG_COLOR";
         public static readonly string KMenuItemSelectedColor = "MENU_ITEM_SELECTED_COLOR";
         public static readonly string KMenuItemSelectedTextColor = "MENU_ITEM_SELECTED_TEXT_COLOR";
-        public static readonly string KMenuIteNormalTextColor = "MENU_ITEM_NORMAL_TEXT_COLOR";
+        public static readonly string KMenuItemNormalTextColor = "MENU_ITEM_NORMAL_TEXT_COLOR";
         public static readonly string KArticleViewBGColor = "ARTICLE_VIEW_BG_COLOR";
         public static readonly string KArticleDetailViewBGColor = "ARTICLE_DETAIL_VIEW_BG_COLOR";
         public static readonly string KArticleEncartViewBGColor = "ARTICLE_ENCART_VIEW_BG_COLOR";

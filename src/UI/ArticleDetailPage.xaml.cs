@@ -98,7 +98,7 @@ namespace Sources.UI
             base.OnAppearing();
 			_htmlContent = "<p align=\"center\"> Chargement en cours...</p>";
 			RefreshWebView();
-			RefreshAsync(false);
+			Refresh(false);
         }
 
 		#region Manage WebView
@@ -195,7 +195,7 @@ namespace Sources.UI
 		/// This runs synchronously and never reads noDownload. It throws if Article has not been
 		/// set.
 		/// </summary>
-		private void RefreshAsync(bool noDownload)
+		private void Refresh(bool noDownload)
 		{
             string style = ModuleArticleDataManager.Instance.Style;
             string html = "<!DOCTYPE HTML><html><head><meta charset='utf-8'/>";
@@ -233,24 +233,24 @@ namespace Sources.UI
 			}
 
 			// Add media
-			var medias = ModuleArticleDataManager.Instance;
+			var manager = ModuleArticleDataManager.Instance;
 
-			var firstMedia = medias.FirstImageInArticle(Article);
+			var firstMedia = manager.FirstImageInArticle(Article);
 			if (firstMedia != null)
 			{
 				// This must be stored before AdditionalImageAsync runs, so that the header image
 				// is not repeated in the slideshow.
 				_firstMedia = firstMedia;
-				var imageSource = await medias.ImageSourceFromDiskAsync(firstMedia);
+				var imageSource = await manager.ImageSourceFromDiskAsync(firstMedia);
 				if (imageSource != null)
 				{
-					string filePath = medias.MediaFullFilename(firstMedia);
+					string filePath = manager.MediaFullFilename(firstMedia);
 					html += ImageHtmlCode(firstMedia, filePath);
 				}
 				else if (noDownload == false)
 				{
 					MediaDownloadJob downloadMediaJob = new MediaDownloadJob(firstMedia, GetMediaNotification);
-					medias.AddMediaDownloadJob(downloadMediaJob);
+					manager.AddMediaDownloadJob(downloadMediaJob);
 				}
 			}
 

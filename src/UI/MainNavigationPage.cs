@@ -71,9 +71,9 @@ namespace Sources.UI
         {
             ConsoleManager.Instance.WriteLine("MainNavigationPage::InitializationAsync BEGIN");
 
-            ModuleArticleDataManager im = ModuleArticleDataManager.Instance;
-            await im.ReInitAsync();
-            im.Delegate = this;
+            ModuleArticleDataManager articleDataManager = ModuleArticleDataManager.Instance;
+            await articleDataManager.ReInitAsync();
+            articleDataManager.Delegate = this;
 
             CreateMenu();
 
@@ -132,10 +132,10 @@ namespace Sources.UI
         /// </summary>
         private void InitModuleArticleMasterAndDetail()
         {
-            ModuleArticleDataManager im = ModuleArticleDataManager.Instance;
+            ModuleArticleDataManager articleDataManager = ModuleArticleDataManager.Instance;
 
             // refresh rubriques
-            im.CreateRubriqueDataSourceMenu();
+            articleDataManager.CreateRubriqueDataSourceMenu();
             _menuPage.Reinit();
 
             // Page creation and Detail swap run on the main thread because the delegate callbacks

@@ -202,9 +202,9 @@ namespace Sources.UI
         /// </summary>
         private void DisplayLogoSplashScreen()
         {
-            var module = ModuleConfigManager.Instance;
+            var configManager = ModuleConfigManager.Instance;
 
-            var image = module.LogoSplashScreenImage;
+            var image = configManager.LogoSplashScreenImage;
 
             // Add the image to the view.
             if (image != null) 

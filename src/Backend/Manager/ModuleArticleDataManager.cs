@@ -166,7 +166,7 @@ namespace Sources.Backend.Manager
 														  new WSNotification(ModuleArticleInitializationNotification));
 
 			ConsoleManager.Instance.WriteLine("----- ModuleArticleDataManager:: LaunchInitializationConfigModuleArticle !!");
-			this.LocaleArticleModuleXMLFileAsync(LocalFilesConfig.KModuleArticleInitializationXmlFile).ContinueWith(task =>
+			this.LocalArticleModuleXMLFileAsync(LocalFilesConfig.KModuleArticleInitializationXmlFile).ContinueWith(task =>
 				{
 					string dataxml = task.Result;
 					// The local file is ignored once a config is already loaded, which covers a
@@ -184,7 +184,7 @@ namespace Sources.Backend.Manager
 
 		public override void LaunchInitializationDataModuleArticle()
 		{			
-			this.LocaleArticleModuleXMLFileAsync(LocalFilesConfig.KModuleArticleDataXmlFile).ContinueWith(task =>	
+			this.LocalArticleModuleXMLFileAsync(LocalFilesConfig.KModuleArticleDataXmlFile).ContinueWith(task =>	
 					{
 						string dataxml = task.Result;
 						if ((dataxml != null) && (this.IsModuleArticleDataLoaded == false))
@@ -613,12 +613,12 @@ namespace Sources.Backend.Manager
 			var targetId = ModuleConfigManager.Instance.LocalSettings.TargetId;
 			// Example: target "7" gives "<target path>/7/<article dir>/<media dir>" under the
 			// documents path, the same place as the PCLStorage media folder.
-			var renduString = string.Format("{0}/{1}/{2}/{3}", LocalFilesConfig.KTargetDirectoryPath, 
+			var mediaDirectoryPath = string.Format("{0}/{1}/{2}/{3}", LocalFilesConfig.KTargetDirectoryPath, 
 														 targetId, 
 			                                             LocalFilesConfig.KModuleArticleDirectory,
 											             LocalFilesConfig.KModuleArticleMediaDirectory);			    
 			
-			this.ModuleArticleMediaDirectoryString = System.IO.Path.Combine(documentsPath, renduString);
+			this.ModuleArticleMediaDirectoryString = System.IO.Path.Combine(documentsPath, mediaDirectoryPath);
 		}
 
 		#region Load / Save
@@ -636,7 +636,7 @@ namespace Sources.Backend.Manager
 			return retString;
 		}
 			
-		private async Task<string> LocaleArticleModuleXMLFileAsync(string filename)
+		private async Task<string> LocalArticleModuleXMLFileAsync(string filename)
 		{
 			return await this.LocalFileAsStringInArticleModuleDirectoryAsync(filename);
 		}
@@ -709,7 +709,7 @@ namespace Sources.Backend.Manager
 			}
             catch (System.Xml.XmlException e)
 			{
-                ConsoleManager.Instance.WriteLine("----- ModuleArticleDataManager::LoadModuleArticleInitializationXML XmlException: " + e);
+                ConsoleManager.Instance.WriteLine("----- ModuleArticleDataManager::LoadModuleArticleDataXML XmlException: " + e);
             }
 		}
 

@@ -215,9 +215,9 @@ namespace Sources.Backend.Manager
 		private async Task<string> LocalFileAsStringInTargetDirectoryAsync(string filename)
 		{
 			string result = null;
-			var targeyDirectory = await LocalTargetDirectoryAsync ();
-			if (targeyDirectory != null) {
-				result = await Tool.ReadTextFileAsync (targeyDirectory, filename);
+			var targetDirectory = await LocalTargetDirectoryAsync ();
+			if (targetDirectory != null) {
+				result = await Tool.ReadTextFileAsync (targetDirectory, filename);
 			}
 			return result;
 		}
@@ -311,9 +311,9 @@ namespace Sources.Backend.Manager
 				var logoSplashScreenNode = doc.Root.Element (KNodeLogoSplashScreenData);
 				if (logoSplashScreenNode != null) {
 					LogoSplashScreenFilename = Tool.elementValue (doc.Root, KNodeLogoSplashScreenFilename);
-					var logoTitleString = Tool.elementValue (doc.Root, KNodeLogoSplashScreenData);
+					var logoSplashScreenString = Tool.elementValue (doc.Root, KNodeLogoSplashScreenData);
 
-					byte[] logoData = System.Convert.FromBase64String (logoTitleString);
+					byte[] logoData = System.Convert.FromBase64String (logoSplashScreenString);
 
 					LogoSplashScreenImage = new Image ();
 					LogoSplashScreenImage.Source = ImageSource.FromStream (() => new MemoryStream (logoData));

@@ -48,7 +48,7 @@ namespace Sources.Backend.Service.Requests
 		/// </summary>
 		public override void Start()
 		{
-			ConsoleManager.Instance.WriteLine (">>>> Entering WSGetArticle::Start");
+			ConsoleManager.Instance.WriteLine (">>>> Entering WSInitialization::Start");
 
 			var data = new Dictionary<string, string>();
 
@@ -62,7 +62,7 @@ namespace Sources.Backend.Service.Requests
 			this.PostInfo = data;
 			base.Start ();
 
-			ConsoleManager.Instance.WriteLine ("<<<< Leaving WSGetArticle::Start");
+			ConsoleManager.Instance.WriteLine ("<<<< Leaving WSInitialization::Start");
 		}
 
 		/// <summary>
