@@ -215,7 +215,7 @@ namespace Sources.Backend.Manager
 			this.SubMenuRubriqueList = new List<object>();
 			// The home entry always comes first, followed by one entry per category in
 			// CategoryList order; CategoryList must be loaded beforehand.
-			this.SubMenuRubriqueList.Add(new MenuRubrique { UID = MenuRubrique.KAccueilId, Name = "A la une" });
+			this.SubMenuRubriqueList.Add(new MenuRubrique { UID = MenuRubrique.KAccueilId, Name = MenuRubrique.KAccueilName });
 
 			foreach(Category category in CategoryList)
 			{

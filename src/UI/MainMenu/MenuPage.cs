@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 
+using lorrotec;
 using Sources.Backend;
 using Sources.Backend.Common;
 using Sources.Backend.Manager;
@@ -72,8 +73,8 @@ namespace Sources.UI.MainMenu
                     
             };
 
-            // The version text is fixed here and not read from the app package.
-            var version = new Label{Text="EVTEBEX 1.2.8", TextColor = header.TextColor, XAlign = TextAlignment.Start, FontSize = Device.GetNamedSize (NamedSize.Micro, typeof(Label))  };
+            // The version text is the fixed Info.Version, not read from the app package.
+            var version = new Label{Text=Info.Version, TextColor = header.TextColor, XAlign = TextAlignment.Start, FontSize = Device.GetNamedSize (NamedSize.Micro, typeof(Label))  };
 
             var menuLayout = new StackLayout();
             menuLayout.VerticalOptions = LayoutOptions.FillAndExpand;
